@@ -1,0 +1,7 @@
+namespace MelbeTor;
+
+public enum SendDeviceActivationMethods
+{
+    Sms = 0,
+    Email = 1
+}
