@@ -407,7 +407,7 @@ namespace DesktopAuthenticator
             // 
             // FormMain
             // 
-            this.AutoScaleDimensions = new System.Drawing.SizeF(23F, 45F);
+            this.AutoScaleDimensions = new System.Drawing.SizeF(18F, 35F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.BackColor = System.Drawing.Color.White;
             this.ClientSize = new System.Drawing.Size(754, 173);

@@ -476,7 +476,7 @@ namespace DesktopAuthenticator
             long timeCounter = -1;
             AuthServerRestApi oAuthServerRestApi = new AuthServerRestApi(_mAuthServerUrl + "REST/OathServer.aspx", true);
 
-            oAuthServerRestApi.GetSystemTime(ref timeCounter);
+            oAuthServerRestApi.GetSystemTime(out timeCounter);
             if (oAuthServerRestApi.ErrorCode == 0)
             {
                 toolStripStatusLabel1.Text = "Connected to Server";

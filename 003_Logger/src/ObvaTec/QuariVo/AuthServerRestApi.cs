@@ -3,7 +3,7 @@ using System.IO;
 using System.Net;
 using System.Text;
 using Newtonsoft.Json;
-using static SoltaVex.Constants;
+using static QuariVo.Constants;
 
 
 namespace QuariVo

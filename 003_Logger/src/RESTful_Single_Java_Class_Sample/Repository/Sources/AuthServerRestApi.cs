@@ -5,7 +5,6 @@ using System.Net;
 using SoltaVex.Logger;
 using System.Text;
 using System.Web;
-using SoltaVex.Misc;
 
 namespace QuariVo
 {
@@ -75,14 +74,14 @@ namespace QuariVo
                 json = json + ",";
             return json;
         }
-        protected static string CreateJsonIntProperty(string prop, int val, bool lastProp)
+        protected static string CreateJsonIntProperty(string prop, int val, bool lastProp = false)
         {
             string json = " \"" + prop + "\": " + val.ToString();
             if (!lastProp)
                 json = json + ",";
             return json;
         }
-        protected static string CreateJsonStringProperty(string prop, string val, bool lastProp)
+        protected static string CreateJsonStringProperty(string prop, string val, bool lastProp = false)
         {
             string json = " \"" + prop + "\": \"" + HttpUtility.JavaScriptStringEncode(val) + "\"";
             if (!lastProp)

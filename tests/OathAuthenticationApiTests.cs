@@ -1,0 +1,28 @@
+using System.Text;
+using MelbeTor.Crypto;
+using Xunit;
+
+namespace Security.Tests;
+
+public class OathAuthenticationApiTests
+{
+    private static readonly byte[] Rfc4226Secret = Encoding.ASCII.GetBytes("12345678901234567890");
+
+    [Fact]
+    public void HotpGivesTheValuesOfRfc4226()
+    {
+        string[] expected = { "755224", "287082", "359152", "969429", "338314", "254676", "287922", "162583", "399871", "520489" };
+        var api = new OathAuthenticationApi();
+
+        for (int counter = 0; counter < expected.Length; counter++)
+        {
+            Assert.Equal(expected[counter], api.Hotp(Rfc4226Secret, counter, false, 6));
+        }
+    }
+
+    [Fact]
+    public void TimeCounterCodeGivesTheValueOfRfc6238()
+    {
+        Assert.Equal("94287082", new OathAuthenticationApi().Hotp(Rfc4226Secret, 59 / 30, false, 8));
+    }
+}
