@@ -1,0 +1,103 @@
+using System;
+using System.Windows.Forms;
+using DesktopAuthenticator;
+using MelbeTor;
+using QuariVo;
+using Xunit;
+
+namespace Security.Tests;
+
+/// <summary>
+/// The program's own jobs through its forms, against the stand-in
+/// </summary>
+public class DesktopJobTests : IClassFixture<AuthServerFixture>
+{
+    private const string Secret = "3132333435363738393031323334353637383930";
+    private readonly AuthServerFixture _server;
+    private readonly AuthServerRestApi _api;
+
+    public DesktopJobTests(AuthServerFixture server)
+    {
+        _server = server;
+        _api = new AuthServerRestApi(server.JsonEndPoint);
+        TestSupport.UseNewAppData();
+    }
+
+    /// <summary>
+    /// Adds a token to the stand-in and activates it through FormProvisionDevice, as Add does
+    /// </summary>
+    private void Activate(string friendlyName, string psn, Constants.OTPTypes otpType)
+    {
+        _api.AddUser(psn + "-user", "pw", "Ann", "Lee", psn + "@example.org", "5550100", Constants.NotificationTransport.Email);
+        Assert.True(_api.AddOathTokenEx(psn + "-user", psn, "", Secret, 1, (short)otpType, 30, 0,
+            Constants.DeviceUsage.Otp, Constants.DevicePushAuthentication.None, Constants.NotificationTransport.Email), _api.ErrorMsg);
+
+        using (FormProvisionDevice provision = new FormProvisionDevice())
+        {
+            TestSupport.Field<TextBox>(provision, "textBoxFriendlyName").Text = friendlyName;
+            TestSupport.Field<TextBox>(provision, "textBoxDeviceCode").Text = psn;
+            TestSupport.Field<ComboBox>(provision, "comboBoxProvisionServer").Text = _server.Url;
+            TestSupport.Call(provision, "button1_Click", null, EventArgs.Empty);
+
+            Assert.Equal(DialogResult.OK, provision.DialogResult);
+        }
+    }
+
+    private static FormMain ShowMain()
+    {
+        FormMain main = new FormMain();
+        main.Show();
+        return main;
+    }
+
+    private static string Otp(FormMain main)
+    {
+        return TestSupport.Field<Label>(main, "labelOTP").Text;
+    }
+
+    [Fact]
+    public void ActivatedTimeTokenIsStoredProtectedAndFormMainShowsTheCodeTheServerAccepts()
+    {
+        Activate("Office", "TIME-1", Constants.OTPTypes.Time);
+
+        Devices devices = new Devices(TestSupport.Schema);
+        string key = devices.FindDevice("Office");
+        Assert.NotNull(key);
+        LocalStorage storage = new LocalStorage(key, TestSupport.Schema);
+        string error = string.Empty;
+        Assert.Equal("TRUE", storage.GetByKey(LocalStorage.Protected));
+        Assert.NotEqual(Secret, storage.GetByKey(LocalStorage.DeviceSecretKey));
+        Assert.Equal(Secret, Util.Unprotect(storage.GetByKey(LocalStorage.DeviceSecretKey), null, ref error));
+        Assert.Equal(_server.Url, storage.GetByKey(LocalStorage.DeviceAuthServerUrl));
+
+        using (FormMain main = ShowMain())
+        {
+            Assert.Equal("Office", TestSupport.Field<ToolStripComboBox>(main, "toolStripCurrentDevice").SelectedItem);
+            TestSupport.Call(main, "timer1_Tick", null, EventArgs.Empty);
+
+            Assert.Matches("^[0-9]{6}$", Otp(main));
+            Assert.True(_api.ValidateOtp("TIME-1-user", Otp(main), "TIME-1"), _api.ErrorMsg);
+        }
+    }
+
+    [Fact]
+    public void EventTokenCodeMovesOnWithItsStoredCounter()
+    {
+        Activate("Bank", "EVENT-1", Constants.OTPTypes.Event);
+
+        using (FormMain main = ShowMain())
+        {
+            LocalStorage storage = new LocalStorage(new Devices(TestSupport.Schema).FindDevice("Bank"), TestSupport.Schema);
+            string first = Otp(main);
+            Assert.Equal("1", storage.GetByKey(LocalStorage.DeviceCounter));
+
+            TestSupport.Call(main, "toolStripButtonNewEventOTP_Click", null, EventArgs.Empty);
+
+            Assert.NotEqual(first, Otp(main));
+            Assert.Equal("2", storage.GetByKey(LocalStorage.DeviceCounter));
+            Assert.True(_api.ValidateOtp("EVENT-1-user", first, "EVENT-1"), _api.ErrorMsg);
+            Assert.True(_api.ValidateOtp("EVENT-1-user", Otp(main), "EVENT-1"), _api.ErrorMsg);
+            Assert.False(_api.ValidateOtp("EVENT-1-user", first, "EVENT-1"));
+        }
+    }
+}
