@@ -118,6 +118,19 @@ public class AuthServerRestApiTests : IClassFixture<AuthServerFixture>
     }
 
     [Fact]
+    public void VerifyMethodsAndDeviceByTypeAreFoundForAUser()
+    {
+        AddUser("vera");
+        AddToken("vera", "PSN-V1", Constants.OTPTypes.Time);
+
+        Assert.True(_api.GetVerifyMethods("vera", "PSN-V1", out string[] methods), _api.ErrorMsg);
+        Assert.Equal(new[] { "otp", "sms", "email" }, methods);
+
+        Assert.Equal("PSN-V1", _api.FindDeviceByType("vera", 1).PrintedSerialNumber);
+        Assert.Null(_api.FindDeviceByType("vera", (int)DeviceType.Android));
+    }
+
+    [Fact]
     public void OtpsAreValidatedInPinModeAndSent()
     {
         AddUser("mia");

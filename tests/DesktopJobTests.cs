@@ -100,4 +100,17 @@ public class DesktopJobTests : IClassFixture<AuthServerFixture>
             Assert.False(_api.ValidateOtp("EVENT-1-user", first, "EVENT-1"));
         }
     }
+
+    [Fact]
+    public void OcraTokensServerCodeIsConfirmedAndAWrongOneRefused()
+    {
+        Activate("Vault", "OCRA-1", Constants.OTPTypes.Ocra);
+        Assert.True(_api.CreateServerChallenge("OCRA-1-user", "OCRA-1", out string serverCode), _api.ErrorMsg);
+
+        using (FormMain main = ShowMain())
+        {
+            Assert.True(main.VerifyServerChallenge(serverCode));
+            Assert.False(main.VerifyServerChallenge(((int.Parse(serverCode) + 1) % 1000000).ToString("D6")));
+        }
+    }
 }

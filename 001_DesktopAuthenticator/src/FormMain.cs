@@ -739,8 +739,8 @@ namespace DesktopAuthenticator
                     break;
 
                 case OathHardwareType.OCRA_MAKE_SCREEN:
-                    _mSecretClient = storage.GetByKey(LocalStorage.DeviceSecretKeyOcraClient);
-                    _mSecretServer = storage.GetByKey(LocalStorage.DeviceSecretKeyOcraServer);
+                    _mSecretClient = GetSecret(storage, LocalStorage.DeviceSecretKeyOcraClient);
+                    _mSecretServer = GetSecret(storage, LocalStorage.DeviceSecretKeyOcraServer);
 
                     toolStripButtonValidateServerCode.Enabled = true;
                     toolStripTextBoxServerCode.Enabled = true;
@@ -750,8 +750,8 @@ namespace DesktopAuthenticator
                     break;
 
                 case OathHardwareType.OCRA_MAKE_SCREEN_PIN:
-                    _mSecretClient = storage.GetByKey(LocalStorage.DeviceSecretKeyOcraClient);
-                    _mSecretServer = storage.GetByKey(LocalStorage.DeviceSecretKeyOcraServer);
+                    _mSecretClient = GetSecret(storage, LocalStorage.DeviceSecretKeyOcraClient);
+                    _mSecretServer = GetSecret(storage, LocalStorage.DeviceSecretKeyOcraServer);
 
                     toolStripButtonValidateServerCode.Enabled = true;
                     toolStripTextBoxServerCode.Enabled = true;
@@ -766,6 +766,22 @@ namespace DesktopAuthenticator
         }
 
 
+
+        /// <summary>
+        /// Read a secret of the device, unprotected when the device's secrets are stored protected
+        /// </summary>
+        private string GetSecret(LocalStorage storage, string key)
+        {
+            string secret = storage.GetByKey(key);
+            string protect = storage.GetByKey(LocalStorage.Protected);
+
+            if ((protect != null) && (protect.ToUpper().Equals("TRUE")))
+            {
+                string exception = string.Empty;
+                secret = Util.Unprotect(secret, null, ref exception);
+            }
+            return secret;
+        }
 
         private void labelCountdown_Click(object sender, EventArgs e)
         {

@@ -64,7 +64,9 @@ namespace QuariVo
 
         public Device FindDeviceByType(string username, int devType)
         {
-            return new Device();
+            User user = FindUser(username);
+
+            return user?.Devices.FirstOrDefault(d => d.DeviceType == devType);
         }
         #endregion
     }

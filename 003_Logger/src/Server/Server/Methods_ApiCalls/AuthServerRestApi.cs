@@ -43,7 +43,7 @@ namespace QuariVo
                     rval = GetReponseCode(results, username);
                     if (rval)
                     {
-                        methods = results["methods"];
+                        methods = results["methods"].ToObject<string[]>();
                     }
                 }
                 else
