@@ -2,6 +2,7 @@ using System;
 using System.Windows.Forms;
 using DesktopAuthenticator;
 using MelbeTor;
+using MelbeTor.Crypto;
 using QuariVo;
 using Xunit;
 
@@ -111,6 +112,28 @@ public class DesktopJobTests : IClassFixture<AuthServerFixture>
         {
             Assert.True(main.VerifyServerChallenge(serverCode));
             Assert.False(main.VerifyServerChallenge(((int.Parse(serverCode) + 1) % 1000000).ToString("D6")));
+        }
+    }
+
+    [Fact]
+    public void OcraPinCodeCarriesThePinAndTheServerAcceptsIt()
+    {
+        _api.AddUser("ocrapin", "pw", "Ann", "Lee", "op@example.org", "5550100", Constants.NotificationTransport.Email);
+        Assert.True(_api.AddOathTokenEx("ocrapin", "OCRA-PIN-1", "2468", Secret, 1, (short)Constants.OTPTypes.OcraAndPin, 30, 0,
+            Constants.DeviceUsage.Otp, Constants.DevicePushAuthentication.None, Constants.NotificationTransport.Email), _api.ErrorMsg);
+        ProvisionDevice provisioned = new SyleLioClient().GetDeviceProvisionData(_server.Url, "ocrapin", "pw", "OCRA-PIN-1").ProvisionDeviceData;
+
+        using (FormMain main = new FormMain())
+        {
+            foreach (var value in new (string, object)[] { ("_mType", OathHardwareType.OCRA_MAKE_SCREEN_PIN), ("_mPin", "2468"), ("_mSecretKey", Secret),
+                ("_mSecretClient", provisioned.SecretKeyOcraClient), ("_mSecretServer", provisioned.SecretKeyOcraServer) })
+            {
+                typeof(FormMain).GetField(value.Item1, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(main, value.Item2);
+            }
+            string code = (string)TestSupport.Call(main, "CalculateClientChallenge", new OathAuthenticationApi(), Util.GetCurrentTimeCounter(0, 30), 6);
+
+            Assert.True(_api.ValidateOtpPinMode("ocrapin", code, "2468", "OCRA-PIN-1"), _api.ErrorMsg);
+            Assert.False(_api.ValidateOtpPinMode("ocrapin", code, "1357", "OCRA-PIN-1"));
         }
     }
 }

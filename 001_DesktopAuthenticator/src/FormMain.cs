@@ -374,7 +374,7 @@ namespace DesktopAuthenticator
                 pinHashHex = Util.ByteToHex(sha1.ComputeHash(Encoding.ASCII.GetBytes(_mPin)));
             }
 
-            return oOathApi.GenerateOcra(ocraSuite, _mSecretKey,
+            return oOathApi.GenerateOcra((pinHashHex.Length > 0) ? ocraSuite + "-PSHA1" : ocraSuite, _mSecretKey,
                 sessionHex, QuestionHex, pinHashHex, timestampHex, momentHex);
         }
 

@@ -232,7 +232,7 @@ namespace AuthServer
             {
                 pinHashHex = Util.ByteToHex(new SHA1Managed().ComputeHash(Encoding.ASCII.GetBytes(pin)));
             }
-            return api.GenerateOcra(ocraSuite, device.SecretKey, string.Empty,
+            return api.GenerateOcra((pinHashHex.Length > 0) ? ocraSuite + "-PSHA1" : ocraSuite, device.SecretKey, string.Empty,
                 server ? qClient + qServer : qServer + qClient, pinHashHex, string.Empty, string.Empty);
         }
 
