@@ -118,7 +118,7 @@ namespace DesktopAuthenticator
         {
             foreach (DataRow row in data.Tables["Setting"].Rows)
             {
-                if (section.Equals(row["Section"]) && key.Equals(row["Key"]))
+                if (Equals(section, row["Section"]) && Equals(key, row["Key"]))
                 {
                     return row;
                 }
