@@ -110,6 +110,7 @@ public class DesktopJobTests : IClassFixture<AuthServerFixture>
 
         using (FormMain main = ShowMain())
         {
+            Assert.Equal(100, TestSupport.Field<ToolStripTextBox>(main, "toolStripTextBoxServerCode").Width);
             Assert.True(main.VerifyServerChallenge(serverCode));
             Assert.False(main.VerifyServerChallenge(((int.Parse(serverCode) + 1) % 1000000).ToString("D6")));
         }

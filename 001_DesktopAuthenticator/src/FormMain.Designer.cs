@@ -355,6 +355,7 @@ namespace DesktopAuthenticator
             // 
             this.toolStripTextBoxServerCode.Name = "toolStripTextBoxServerCode";
             this.toolStripTextBoxServerCode.Size = new System.Drawing.Size(100, 28);
+            this.toolStripTextBoxServerCode.TextBox.MinimumSize = new System.Drawing.Size(100, 0);
             // 
             // toolStripButtonValidateServerCode
             // 
