@@ -113,6 +113,7 @@ public class AuthServerRestApiTests : IClassFixture<AuthServerFixture>
 
         Assert.True(_api.DeleteToken("lena", "PSN-L1"), _api.ErrorMsg);
         Assert.Null(_api.FindDeviceByTokenId("PSN-L1", null));
+        Assert.Equal((int)ErrorCodes.DeviceNotFound, _api.ErrorCode);
         Assert.False(_api.DeleteToken("lena", "PSN-L1"));
         Assert.Equal((int)ErrorCodes.DeviceNotFound, _api.ErrorCode);
     }
@@ -173,6 +174,9 @@ public class AuthServerRestApiTests : IClassFixture<AuthServerFixture>
     {
         AddUser("paul");
 
+        Assert.False(_api.CreateMobileSessionToken("paul", "wrong", 5, out _, out string errorCode, out string errorMessage));
+        Assert.Equal("9001", errorCode);
+        Assert.NotEmpty(errorMessage);
         Assert.True(_api.CreateMobileSessionToken("paul", "pw1", 5, out string sessionToken, out _, out _), _api.ErrorMsg);
         Assert.True(_api.CheckMobileSessionToken(sessionToken), _api.ErrorMsg);
         Assert.Equal("paul", _api.FindAccountByMobileSessionToken(sessionToken).Username);

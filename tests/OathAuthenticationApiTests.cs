@@ -25,4 +25,25 @@ public class OathAuthenticationApiTests
     {
         Assert.Equal("94287082", new OathAuthenticationApi().Hotp(Rfc4226Secret, 59 / 30, false, 8));
     }
+
+    [Fact]
+    public void AuthenticateLooksAheadOverEventsAndTimeStepsAndGivesTheCountersThatMatched()
+    {
+        var api = new OathAuthenticationApi();
+        string key = "3132333435363738393031323334353637383930";
+        string eventCounter = "0000000000000000", timeCounter = string.Empty;
+
+        Assert.True(api.Authenticate("HmacSHA1", key, null, null, "", "", "", "", "", "", 6, "969429", null, ref eventCounter, ref timeCounter, 5, 1));
+        Assert.Equal("0000000000000003", eventCounter);
+        Assert.Equal(string.Empty, timeCounter);
+
+        eventCounter = string.Empty;
+        timeCounter = "0000000000000000";
+        Assert.True(api.Authenticate("HmacSHA1", key, null, null, "", "", "", "", "", "", 6, "969429", null, ref eventCounter, ref timeCounter, 2, 5));
+        Assert.Equal("0000000000000003", timeCounter);
+
+        eventCounter = "0000000000000000";
+        timeCounter = string.Empty;
+        Assert.False(api.Authenticate("HmacSHA1", key, null, null, "", "", "", "", "", "", 6, "969429", null, ref eventCounter, ref timeCounter, 3, 1));
+    }
 }

@@ -130,14 +130,32 @@ public class OathAuthenticationApi
 	public bool Authenticate(string crypto, string key, string eventMovingFactor, string timeMovingFactor, string question1, string question2, string password, string sessionInformation, string timeStamp, string pin, int codeDigits, string otp1, string otp2, ref string eventCounter, ref string timeCounter, long eventIteration, long timeIteration)
 	{
 		var verified = false;
+		var firstEventCounter = eventCounter;
+		var eventCount = eventIteration;
 
 		if (eventIteration > 0 && timeIteration > 0)
 			while (timeIteration-- > 0 && !verified)
+			{
+				eventCounter = firstEventCounter;
+				eventIteration = eventCount;
 				while (eventIteration-- > 0 && !verified)
 					if (GenerateOtp(crypto, key, eventCounter, timeCounter, question1, question2, password, sessionInformation, timeStamp, pin, codeDigits).Equals(otp1))
 						verified = true;
+					else
+						eventCounter = NextCounter(eventCounter);
+				if (!verified)
+					timeCounter = NextCounter(timeCounter);
+			}
 
 		return verified;
+	}
+
+	/// <summary>
+	/// The hex counter after this one, of the same width; an empty counter stays empty
+	/// </summary>
+	private static string NextCounter(string counter)
+	{
+		return string.IsNullOrEmpty(counter) ? counter : (Convert.ToUInt64(counter, 16) + 1).ToString("X").PadLeft(counter.Length, '0');
 	}
 
 	static byte[] Reverse(byte[] data)

@@ -53,9 +53,10 @@ namespace QuariVo
       {
         _errorMsg = ex.Message;
         ErrorCode = AuthServerApiRestError;
-        return false;
       }
 
+      errorCode = ErrorCode.ToString();
+      errorMessage = ErrorMsg;
       return ok;
     }
 

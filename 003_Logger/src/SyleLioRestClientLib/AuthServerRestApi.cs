@@ -28,7 +28,10 @@ namespace QuariVo
 
                 string responseString;
                 if (!SendRestJson(requestBody.ToString(), out responseString, EndPoint))
+                {
+                    FormatSendRestRequestFailed(responseString, EndPoint);
                     return null;
+                }
 
                 dynamic jsonResult = JsonConvert.DeserializeObject<object>(responseString);
 
@@ -46,10 +49,6 @@ namespace QuariVo
                         ActivationStatus = (short)jsonResult["activationStatus"],
                         TokenAlias = (string)jsonResult["tokenAlias"]
                     };
-                }
-                else
-                {
-                    FormatSendRestRequestFailed(responseString, EndPoint);
                 }
             }
             catch (Exception e)
