@@ -57,6 +57,11 @@ public class SyleLioClientTests : IClassFixture<AuthServerFixture>
 
         Assert.Equal((short)ErrorCodes.PartnerLoginFailed, _client.FindUser(_url, _login, "wrong", "carl").ErrorCode);
         Assert.Equal((short)ErrorCodes.PartnerUserLoginFailed, _client.GetDeviceProvisionData(_url, "carl", "wrong", device.PrintedSerialNumber).ErrorCode);
+
+        SyleLioClientResponseEnrollUser taken = _client.EnrollUser(_url, _login, _password, "Cy", "Ek", "carl", "secret",
+            "cy@acme.example", "5550102", DeviceType.Desktop, OtpType.Time, 6, 30, null, null, false, EnrollUserNotificationMethod.Email);
+        Assert.Equal((short)ErrorCodes.EnrollUserFailed, taken.ErrorCode);
+        Assert.Contains("carl", taken.ErrorMsg);
     }
 
     [Fact]
@@ -79,6 +84,10 @@ public class SyleLioClientTests : IClassFixture<AuthServerFixture>
         Assert.Equal((short)ErrorCodes.OtpInvalid, _client.ValidateOtp(_url, _login, _password, "emil", api.Hotp(secret, 60, false, 6), device.PrintedSerialNumber).ErrorCode);
         Assert.Equal(0, _client.SynchronizeDevice(_url, _login, _password, "emil", api.Hotp(secret, 60, false, 6), api.Hotp(secret, 61, false, 6), device.PrintedSerialNumber).ErrorCode);
         Assert.Equal(0, _client.ValidateOtp(_url, _login, _password, "emil", api.Hotp(secret, 62, false, 6), device.PrintedSerialNumber).ErrorCode);
+
+        SyleLioClientResponseValidate offline = _client.ValidateOtp(_url, _login, _password, "emil", api.Hotp(secret, 63, false, 6), device.PrintedSerialNumber, 3);
+        Assert.Equal(0, offline.ErrorCode);
+        Assert.Equal(string.Join(",", api.Hotp(secret, 64, false, 6), api.Hotp(secret, 65, false, 6), api.Hotp(secret, 66, false, 6)), offline.OfflineCodes);
     }
 
     [Fact]

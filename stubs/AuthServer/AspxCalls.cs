@@ -35,6 +35,7 @@ namespace AuthServer
             catch (Exception ex)
             {
                 code = (ex as AuthError)?.Code ?? 9999;
+                values = name == "EnrollUser" ? new[] { string.Empty } : values;
                 message = ex.Message.Replace('\n', ' ').Replace('\r', ' ');
             }
             _store.Log(name + " " + Q("PUL") + ": " + message, code);
@@ -106,8 +107,13 @@ namespace AuthServer
 
                 case "ValidateOTP":
                     device = _store.EnabledDevice(Q("PUL"), Q("PS"));
-                    _store.Check(device, Q("O"), device.Pin, false);
-                    return device.SecretKeyOcraServer == string.Empty ? new string[0] : new[] { _store.ServerChallenge(device) };
+                    long accepted = _store.Check(device, Q("O"), device.Pin, false);
+                    string serverCode = device.SecretKeyOcraServer == string.Empty ? string.Empty : _store.ServerChallenge(device);
+                    if (I("OCODES") > 0)
+                    {
+                        return new[] { serverCode, string.Join(",", Enumerable.Range(1, I("OCODES")).Select(i => _store.Generate(device, accepted + i, device.Pin))) };
+                    }
+                    return serverCode == string.Empty ? new string[0] : new[] { serverCode };
 
                 case "FindUser":
                     user = _store.User(Q("PUL"));

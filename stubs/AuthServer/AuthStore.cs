@@ -179,9 +179,9 @@ namespace AuthServer
 
         /// <summary>
         /// Checks a token's code: an event token's counters after the stored one, moving it on to the one that matches;
-        /// a time token's windows either side of now. A synchronisation looks further.
+        /// a time token's windows either side of now. A synchronisation looks further. Gives the counter that matched.
         /// </summary>
-        public void Check(StoredDevice device, string code, string pin, bool sync)
+        public long Check(StoredDevice device, string code, string pin, bool sync)
         {
             if (device.OtpType == (int)MelbeTor.OtpType.Event)
             {
@@ -190,7 +190,7 @@ namespace AuthServer
                     if (Generate(device, counter, pin) == code)
                     {
                         device.Counter = counter;
-                        return;
+                        return counter;
                     }
                 }
             }
@@ -201,7 +201,7 @@ namespace AuthServer
                 {
                     if (Generate(device, counter, pin) == code)
                     {
-                        return;
+                        return counter;
                     }
                 }
             }
