@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text.RegularExpressions;
+using System.Threading;
 using MelbeTor;
 using MelbeTor.Crypto;
 using QuariVo;
@@ -61,6 +62,15 @@ public class AuthServerRestApiTests : IClassFixture<AuthServerFixture>
         return captured.ToString();
     }
 
+    private static int FreePort()
+    {
+        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        return port;
+    }
+
     [Fact]
     public void UsersAreAddedFoundValidatedChangedAndDeleted()
     {
@@ -74,8 +84,9 @@ public class AuthServerRestApiTests : IClassFixture<AuthServerFixture>
         Assert.Equal("kim", _api.FindUser("kim@example.org", true).LoginName);
         Assert.Contains(_api.FindUsers("kim@example.org", Constants.FindUserFilterType.Email), u => u.LoginName == "kim");
 
-        Assert.True(_api.ValidateUser("kim", "pw1", out string sessionToken, out _), _api.ErrorMsg);
+        Assert.True(_api.ValidateUser("kim", "pw1", out string sessionToken, out Constants.AdminRoleEnum userRole), _api.ErrorMsg);
         Assert.NotEmpty(sessionToken);
+        Assert.Equal(Constants.AdminRoleEnum.None, userRole);
         Assert.False(_api.ValidateUser("kim", "wrong", out _, out _));
         Assert.Equal((int)ErrorCodes.PartnerUserLoginFailed, _api.ErrorCode);
 
@@ -251,15 +262,42 @@ public class AuthServerRestApiTests : IClassFixture<AuthServerFixture>
     [Fact]
     public void EndpointWhereNothingListensGives9998()
     {
-        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        AuthServerRestApi api = new AuthServerRestApi("http://127.0.0.1:" + port + "/REST/OathServer.aspx");
+        AuthServerRestApi api = new AuthServerRestApi("http://127.0.0.1:" + FreePort() + "/REST/OathServer.aspx");
 
         Assert.False(api.GetSystemTime(out long systemTime));
         Assert.Equal(9998, api.ErrorCode);
         Assert.Equal(-1, systemTime);
+    }
+
+    [Fact]
+    public void EndpointThatAnswersHtmlIsRefusedEveryTime()
+    {
+        HttpListener html = new HttpListener();
+        html.Prefixes.Add("http://127.0.0.1:" + FreePort() + "/");
+        html.Start();
+        new Thread(() =>
+        {
+            try
+            {
+                while (true)
+                {
+                    HttpListenerContext context = html.GetContext();
+                    context.Response.ContentType = "text/html";
+                    context.Response.Close();
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }) { IsBackground = true }.Start();
+        AuthServerRestApi api = new AuthServerRestApi(html.Prefixes.Single() + "REST/OathServer.aspx");
+
+        for (int call = 0; call < 3; call++)
+        {
+            Assert.False(api.GetSystemTime(out _));
+            Assert.EndsWith("Bad request. See log.", api.ErrorMsg);
+        }
+        html.Close();
     }
 
     [Fact]
@@ -274,5 +312,20 @@ public class AuthServerRestApiTests : IClassFixture<AuthServerFixture>
         _api.TracingOn = true;
         _api.GetSystemTime(out _);
         Assert.Contains("get_system_time", File.ReadAllText(traceFile));
+
+        AuthServerRestApi account = new AuthServerRestApi("acme", "acme-key", _server.JsonEndPoint) { TracingOn = true };
+        account.DeleteToken("nobody", "PSN-X");
+        Assert.Contains("delete_device", File.ReadAllText(traceFile));
+        Assert.DoesNotContain("acme-key", File.ReadAllText(traceFile));
+
+        Barrier together = new Barrier(20);
+        Thread[] writers = Enumerable.Range(0, 20).Select(line => new Thread(() =>
+        {
+            together.SignalAndWait();
+            _api.WriteTraceFile("", "together {0}", line);
+        })).ToArray();
+        Array.ForEach(writers, writer => writer.Start());
+        Array.ForEach(writers, writer => writer.Join());
+        Assert.Equal(20, File.ReadAllLines(traceFile).Count(l => l.Contains("|together ")));
     }
 }

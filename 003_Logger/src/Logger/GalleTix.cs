@@ -38,6 +38,7 @@ namespace SoltaVex.Logger
             {
                 try
                 {
+                    lock (DateLogfilePathnameDict)
                     using (var sw = new StreamWriter(LogfilePathname(logPath, filenamePrefix, PathConfig), true))
                     {
                         var msg = string.Format(message, args);

@@ -73,6 +73,7 @@ namespace QuariVo
 
         public enum AdminRoleEnum
         {
+            None,
             Administrator
         }
     }

@@ -25,7 +25,7 @@ namespace QuariVo
                 sb.Append(CreateJsonStringProperty("username", username, false));
                 sb.Append(CreateJsonStringProperty("psn", printedSerialNumber, true));
                 sb.Append("}");
-                WriteTraceFile(username, "[AuthServerRestApi] Request: {0}", sb);
+                WriteTraceFile(username, "[AuthServerRestApi] Request: {0}", "delete_device");
 
                 string restResponseJson = string.Empty;
                 if (SendRestJson(sb.ToString(), out restResponseJson, EndPoint))

@@ -118,6 +118,7 @@ namespace QuariVo
                 {
                     response = "Bad request. See log.";
                     WriteTraceFile(string.Empty, "Invalid Content-Type:{0}. Verify endpoint:{1} is valid", httpResponse.ContentType, endPoint);
+                    httpResponse.Close();
 
                     return false;
                 }

@@ -228,7 +228,7 @@ namespace QuariVo
 
 			StringBuilder sb = new StringBuilder();
 			sessionToken = string.Empty;
-			userRole = AdminRoleEnum.Administrator;
+			userRole = AdminRoleEnum.None;
 			try
 			{
 				sb.Append("{");
