@@ -100,6 +100,40 @@ public class DesktopJobTests : IClassFixture<AuthServerFixture>
             Assert.True(_api.ValidateOtp("EVENT-1-user", Otp(main), "EVENT-1"), _api.ErrorMsg);
             Assert.False(_api.ValidateOtp("EVENT-1-user", first, "EVENT-1"));
         }
+
+        Activate("Bank256", "EVENT-256", (Constants.OTPTypes)OathHardwareType.HMAC_EVENT_VALUE_SHA256);
+        using (FormMain main = ShowMain())
+        {
+            TestSupport.Field<ToolStripComboBox>(main, "toolStripCurrentDevice").SelectedItem = "Bank256";
+
+            Assert.Equal(new OathAuthenticationApi().Hotp(Util.HexToByte(Secret), 1, false, 6, "HmacSHA256"), Otp(main));
+        }
+    }
+
+    [Fact]
+    public void Sha256PinTimeTokenAsksForItsPinWhenChosen()
+    {
+        Activate("Home", "PIN-256", (Constants.OTPTypes)OathHardwareType.HMAC_PIN_TIME_VALUE_SHA256);
+        Timer answer = new Timer { Interval = 100 };
+        answer.Tick += (sender, e) =>
+        {
+            foreach (Form form in Application.OpenForms)
+            {
+                if (form is FormEnterPin enterPin)
+                {
+                    TestSupport.Field<TextBox>(enterPin, "textBoxPIN").Text = "2468";
+                    TestSupport.Call(enterPin, "buttonOK_Click", null, EventArgs.Empty);
+                    return;
+                }
+            }
+        };
+        answer.Start();
+
+        using (FormMain main = ShowMain())
+        {
+            answer.Dispose();
+            Assert.Equal("2468", TestSupport.Field<string>(main, "_mPin"));
+        }
     }
 
     [Fact]
@@ -113,6 +147,15 @@ public class DesktopJobTests : IClassFixture<AuthServerFixture>
             Assert.Equal(100, TestSupport.Field<ToolStripTextBox>(main, "toolStripTextBoxServerCode").Width);
             Assert.True(main.VerifyServerChallenge(serverCode));
             Assert.False(main.VerifyServerChallenge(((int.Parse(serverCode) + 1) % 1000000).ToString("D6")));
+        }
+
+        using (FormChallenge challenge = new FormChallenge())
+        {
+            challenge.MOtpLength = 6;
+            challenge.Show();
+
+            Assert.Equal("(6 digits)", TestSupport.Field<Label>(challenge, "labelOTPDigits").Text);
+            Assert.Equal(6, TestSupport.Field<TextBox>(challenge, "textBoxServerCode").MaxLength);
         }
     }
 

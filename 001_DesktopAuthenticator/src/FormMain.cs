@@ -253,7 +253,8 @@ namespace DesktopAuthenticator
                                     "DesktopAuthenticator.ApplicationData.xsd");
                     timeCounter = Convert.ToInt64(storage.GetByKey(LocalStorage.DeviceCounter));
                     timeCounter++;
-                    otp = oOathApi.Hotp(secretKey, timeCounter, false, _mOtpLength, "HmacSHA1");
+                    otp = oOathApi.Hotp(secretKey, timeCounter, false, _mOtpLength,
+                        (_mType == OathHardwareType.HMAC_EVENT_VALUE_SHA256) ? "HmacSHA256" : "HmacSHA1");
                     _mLastOtp = otp;
                     storage.UpdateByKey(LocalStorage.DeviceCounter, timeCounter.ToString());
                     break;
@@ -263,7 +264,8 @@ namespace DesktopAuthenticator
                     timeCounter = CalculateTimeCounter(bDeviceChanged);
                     if (timeCounter >= 0)
                     {
-                        otp = oOathApi.Hotp(secretKey, timeCounter, false, _mOtpLength, "HmacSHA1");
+                        otp = oOathApi.Hotp(secretKey, timeCounter, false, _mOtpLength,
+                            (_mType == OathHardwareType.HMAC_TIME_VALUE_SHA256) ? "HmacSHA256" : "HmacSHA1");
                         _mLastOtp = otp;
                     }
                     else if (timeCounter == (-2))
@@ -679,7 +681,8 @@ namespace DesktopAuthenticator
             _mAuthServerUrl = storage.GetByKey(LocalStorage.DeviceAuthServerUrl);
 
             if ((_mType == OathHardwareType.OCRA_MAKE_SCREEN_PIN)
-                    || (_mType == OathHardwareType.HMAC_PIN_TIME_VALUE))
+                    || (_mType == OathHardwareType.HMAC_PIN_TIME_VALUE)
+                    || (_mType == OathHardwareType.HMAC_PIN_TIME_VALUE_SHA256))
             {
                 FormEnterPin enter = new FormEnterPin();
                 enter.FriendlyName = _mLastFriendlyName;

@@ -21,12 +21,12 @@ namespace DesktopAuthenticator
         {
             InitializeComponent();
             textBoxServerCode.Text = string.Empty;
-            textBoxServerCode.MaxLength = MOtpLength;
-            labelOTPDigits.Text = "(" + MOtpLength + " digits)";
         }
 
         private void frmChallenge_Load(object sender, EventArgs e)
         {
+            textBoxServerCode.MaxLength = MOtpLength;
+            labelOTPDigits.Text = "(" + MOtpLength + " digits)";
         }
 
         private void button1_Click(object sender, EventArgs e)
