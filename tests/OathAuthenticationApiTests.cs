@@ -46,4 +46,14 @@ public class OathAuthenticationApiTests
         timeCounter = string.Empty;
         Assert.False(api.Authenticate("HmacSHA1", key, null, null, "", "", "", "", "", "", 6, "969429", null, ref eventCounter, ref timeCounter, 3, 1));
     }
+
+    [Fact]
+    public void OcraCounterWithALeadingZeroByteGivesTheCodeOfItsEightBytes()
+    {
+        var api = new OathAuthenticationApi();
+        string key = "3132333435363738393031323334353637383930";
+
+        Assert.Equal(api.GenerateOcra("OCRA-1:HOTP-SHA1-6:C-QN08", key, "0000000000000001", "00000000", "", "", ""),
+            api.GenerateOcra("OCRA-1:HOTP-SHA1-6:C-QN08", key, "000000000000000001", "00000000", "", "", ""));
+    }
 }

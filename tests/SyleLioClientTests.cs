@@ -122,5 +122,14 @@ public class SyleLioClientTests : IClassFixture<AuthServerFixture>
 
         Assert.Matches("^[0-9]{6}$", _client.CreateServerChallenge(_url, _login, _password, "hugo", ocra.PrintedSerialNumber).OcraServerCode);
         Assert.Equal((short)ErrorCodes.DeviceIsNotAChallengeDevice, _client.CreateServerChallenge(_url, _login, _password, "ida", time.PrintedSerialNumber).ErrorCode);
+
+        OathAuthenticationApi api = new OathAuthenticationApi();
+        long counter = Util.GetCurrentTimeCounter(0, 30);
+        string question = api.Hotp(Util.HexToByte(ocra.SecretKeyOcraServer), counter, false, 10) + api.Hotp(Util.HexToByte(ocra.SecretKeyOcraClient), counter, false, 10);
+        SyleLioClientResponseValidate offline = _client.ValidateOtp(_url, _login, _password, "hugo",
+            api.GenerateOcra("OCRA-1:HOTP-SHA1-6:QN10", ocra.SecretKey, "", question, "", "", ""), ocra.PrintedSerialNumber, 2);
+        Assert.Equal(0, offline.ErrorCode);
+        Assert.Matches("^[0-9]{6}$", offline.OcraServerCode);
+        Assert.Matches("^[0-9]{6},[0-9]{6}$", offline.OfflineCodes);
     }
 }

@@ -528,7 +528,7 @@ public class OathAuthenticationApi
 			{
 				for (var i = 0; i < 8 && i < tmp.Length; i++)
 				{
-					msg[i + 8 - tmp.Length + cryptoLength + 1] = tmp[i + 1];
+					msg[i + cryptoLength + 1] = tmp[i + 1];
 				}
 			}
 			else
@@ -592,7 +592,7 @@ public class OathAuthenticationApi
 			{
 				for (var i = 0; i < 8 && i < tmp.Length; i++)
 				{
-					msg[i + 8 - tmp.Length + cryptoLength + 1 + counterLength + questionLength + passwordLength + sessionLength] = tmp[i + 1];
+					msg[i + cryptoLength + 1 + counterLength + questionLength + passwordLength + sessionLength] = tmp[i + 1];
 				}
 			}
 			else

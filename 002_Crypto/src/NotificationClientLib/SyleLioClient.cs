@@ -472,11 +472,11 @@ namespace MelbeTor
                     validateResponse.ErrorMsg = arrResult[3].ToString();
                     if (arrResult.Length > 6)
                     {
-                        if (arrResult.Length <= 7)
+                        if (arrResult.Length >= 7)
                         {
                             validateResponse.OcraServerCode = arrResult[4].ToString();
                         }
-                        if (arrResult.Length <= 8)
+                        if (arrResult.Length >= 8)
                         {
                             validateResponse.OfflineCodes = arrResult[5].ToString();
                         }
