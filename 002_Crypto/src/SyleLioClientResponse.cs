@@ -1,36 +1,36 @@
 using System;
-using System.Linq;
+using System.Net.NetworkInformation;
 
+using System.Resources;
+using System.Web;
 
 namespace MelbeTor
 {
     /// <summary>
-    /// Class inherits from SyleLioClientResponse
-    /// Is returned by MelbeTor ProvisionQrCode method
-    /// Contains SyleLio Service Response to a QrCode Provision call
+    /// The SyleLioClientResponse object is returned by every method in MelbeTor
+    /// Contains info regarding any errors that occur while executing routines
     /// </summary>
-    public class SyleLioClientResponseProvisionQrCode : SyleLioClientResponse
+    public class SyleLioClientResponse
     {
-        private string _mQrCodeUrl = string.Empty;
+        private string _mErrorMsg = string.Empty;
 
-        public SyleLioClientResponseProvisionQrCode(Int16 errorCode,
-                                                             string errorMsg,
-                                                             string qrCodeUrl)
+        public SyleLioClientResponse(Int16 errorCode, string errorMsg)
         {
-            this.ErrorMsg = errorMsg;
-            this.ErrorCode = errorCode;
-            _mQrCodeUrl = qrCodeUrl;
+            _mErrorMsg = errorMsg;
+            ErrorCode = errorCode;
         }
 
-        public SyleLioClientResponseProvisionQrCode() : base()
+        public SyleLioClientResponse()
         {
+            ErrorCode = 0;
         }
 
-        public string QrCodeUrl
+        public string ErrorMsg
         {
-            get { return _mQrCodeUrl; }
-            set { _mQrCodeUrl = value; }
+            get { return _mErrorMsg; }
+            set { _mErrorMsg = value; }
         }
 
+        public Int16 ErrorCode { get; set; }
     }
 }

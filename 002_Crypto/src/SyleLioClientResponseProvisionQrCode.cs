@@ -1,36 +1,36 @@
 using System;
-using System.Net.NetworkInformation;
+using System.Linq;
 
-using System.Resources;
-using System.Web;
 
 namespace MelbeTor
 {
     /// <summary>
-    /// The SyleLioClientResponse object is returned by every method in MelbeTor
-    /// Contains info regarding any errors that occur while executing routines
+    /// Class inherits from SyleLioClientResponse
+    /// Is returned by MelbeTor ProvisionQrCode method
+    /// Contains SyleLio Service Response to a QrCode Provision call
     /// </summary>
-    public class SyleLioClientResponse
+    public class SyleLioClientResponseProvisionQrCode : SyleLioClientResponse
     {
-        private string _mErrorMsg = string.Empty;
+        private string _mQrCodeUrl = string.Empty;
 
-        public SyleLioClientResponse(Int16 errorCode, string errorMsg)
+        public SyleLioClientResponseProvisionQrCode(Int16 errorCode,
+                                                             string errorMsg,
+                                                             string qrCodeUrl)
         {
-            _mErrorMsg = errorMsg;
-            ErrorCode = errorCode;
+            this.ErrorMsg = errorMsg;
+            this.ErrorCode = errorCode;
+            _mQrCodeUrl = qrCodeUrl;
         }
 
-        public SyleLioClientResponse()
+        public SyleLioClientResponseProvisionQrCode() : base()
         {
-            ErrorCode = 0;
         }
 
-        public string ErrorMsg
+        public string QrCodeUrl
         {
-            get { return _mErrorMsg; }
-            set { _mErrorMsg = value; }
+            get { return _mQrCodeUrl; }
+            set { _mQrCodeUrl = value; }
         }
 
-        public Int16 ErrorCode { get; set; }
     }
 }
