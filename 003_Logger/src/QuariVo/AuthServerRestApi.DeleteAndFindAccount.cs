@@ -30,7 +30,7 @@ namespace QuariVo
                 string restResponseJson = string.Empty;
                 if (SendRestJson(sb.ToString(), out restResponseJson, EndPoint))
                 {
-                    dynamic? dynamicObj = JsonConvert.DeserializeObject<object>(restResponseJson);
+                    dynamic dynamicObj = JsonConvert.DeserializeObject<object>(restResponseJson);
                     if (!GetReponseCode(dynamicObj, username)) return false;
                 }
                 else
@@ -53,7 +53,7 @@ namespace QuariVo
         public bool DeleteUser(string username, bool removeRelated = false)
         {
 
-            bool retMsg = false;
+            bool isDeleted = false;
             StringBuilder sb = new StringBuilder();
 
             try
@@ -72,8 +72,8 @@ namespace QuariVo
                 string restResponseJson = string.Empty;
                 if (SendRestJson(sb.ToString(), out restResponseJson, EndPoint))
                 {
-                    dynamic? dynamicObj = JsonConvert.DeserializeObject<object>(restResponseJson);
-                    retMsg = GetReponseCode(dynamicObj, username);
+                    dynamic dynamicObj = JsonConvert.DeserializeObject<object>(restResponseJson);
+                    isDeleted = GetReponseCode(dynamicObj, username);
                 }
                 else
                 {
@@ -88,7 +88,7 @@ namespace QuariVo
                 return false;
             }
 
-            return retMsg;
+            return isDeleted;
         }
 
         public Partner FindAccountByMobileSessionToken(string sessionToken) 
@@ -110,7 +110,7 @@ namespace QuariVo
                 string restResponseJson = string.Empty;
                 if (SendRestJson(sb.ToString(), out restResponseJson, EndPoint))
                 {
-                    dynamic? dynamicObj = JsonConvert.DeserializeObject<object>(restResponseJson);
+                    dynamic dynamicObj = JsonConvert.DeserializeObject<object>(restResponseJson);
                     if (!GetReponseCode(dynamicObj, string.Empty)) return null;
                     partner.PartnerId = (int)dynamicObj["partnerId"];
                     partner.Username = dynamicObj["username"];

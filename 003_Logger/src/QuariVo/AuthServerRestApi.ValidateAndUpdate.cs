@@ -14,7 +14,7 @@ namespace QuariVo
 		#region PublicMethods
 		public bool SyncOtp(string username, string otp1, string otp2, int syncSize, string printedSerialNumber)
 		{
-			bool isSecuredKey = false;
+			bool isOtpSynced = false;
 
 			StringBuilder sb = new StringBuilder();
 			try
@@ -38,7 +38,7 @@ namespace QuariVo
 				{
 					dynamic jsonResponse = JsonConvert.DeserializeObject<dynamic>(responseString);
 
-					isSecuredKey = GetReponseCode(jsonResponse, username);
+					isOtpSynced = GetReponseCode(jsonResponse, username);
 				}
 				else
 				{
@@ -52,12 +52,12 @@ namespace QuariVo
 				return false;
 			}
 
-			return isSecuredKey;
+			return isOtpSynced;
 		}
 
 		public bool UpdateDeviceStatus(string username, string printedSerialNumber, bool enabled)
 		{
-			bool isOptActivated = false;
+			bool isStatusUpdated = false;
 
 			StringBuilder sb = new StringBuilder();
 			try
@@ -79,7 +79,7 @@ namespace QuariVo
 				{
 					dynamic jsonResponse = JsonConvert.DeserializeObject<dynamic>(responseString);
 
-					isOptActivated = GetReponseCode(jsonResponse, username);
+					isStatusUpdated = GetReponseCode(jsonResponse, username);
 				}
 				else
 				{
@@ -93,12 +93,12 @@ namespace QuariVo
 				return false;
 			}
 
-			return isOptActivated;
+			return isStatusUpdated;
 		}
 
 		public bool UpdateDeviceUserDefinedName(string username, int deviceId, string userDefinedName)
 		{
-			bool isOptActivated = false;
+			bool isNameUpdated = false;
 
 			StringBuilder sb = new StringBuilder();
 			try
@@ -120,7 +120,7 @@ namespace QuariVo
 				{
 					dynamic jsonResponse = JsonConvert.DeserializeObject<dynamic>(responseString);
 
-					isOptActivated = GetReponseCode(jsonResponse, username);
+					isNameUpdated = GetReponseCode(jsonResponse, username);
 				}
 				else
 				{
@@ -134,7 +134,7 @@ namespace QuariVo
 				return false;
 			}
 
-			return isOptActivated;
+			return isNameUpdated;
 		}
 
 		public bool ValidateOtp(string username, string otp, string printedSerialNumber)
@@ -303,11 +303,11 @@ namespace QuariVo
 				return;
 			}
 
-			WriteTraceFile("", "[AuthServerRestApi] Setting Json Account Info", new object[] { });
+			WriteTraceFile("", "[AuthServerRestApi] Setting Json Account Info");
 
 			if (string.IsNullOrEmpty(this.LoginName))
 			{
-				WriteTraceFile("", "[AuthServerRestApi] Setting Json Account has some blank credentials", new object[] { });
+				WriteTraceFile("", "[AuthServerRestApi] Setting Json Account has some blank credentials");
 			}
 
 			sb.Append(CreateJsonStringProperty("spAccountLoginName", LoginName, false));
