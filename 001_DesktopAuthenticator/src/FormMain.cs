@@ -76,7 +76,7 @@ namespace DesktopAuthenticator
             toolStripStatusLabel2.ForeColor = Color.FromName(this._mLabelColor);
         }
 
-        private void Form1_Resize(object sender, EventArgs e)
+        private void FormMain_Resize(object sender, EventArgs e)
         {
             if ((this.WindowState == FormWindowState.Minimized))
             {  
@@ -132,7 +132,7 @@ namespace DesktopAuthenticator
             toolStripStatusLabel2.Text = status;
         }
 
-        private void Form1_Load(object sender, EventArgs e)
+        private void FormMain_Load(object sender, EventArgs e)
         {
              GetLastDeviceUsed();
              LoadDevices();
@@ -205,7 +205,7 @@ namespace DesktopAuthenticator
         }
 
 
-        private void Form1_FormClosing(object sender, FormClosingEventArgs e)
+        private void FormMain_FormClosing(object sender, FormClosingEventArgs e)
         {
             DialogResult result;
 
@@ -362,10 +362,10 @@ namespace DesktopAuthenticator
             string QClient = oOathApi.Hotp(secretClient, counter, false, 10, "HmacSHA1");
             string QServer = oOathApi.Hotp(secretServer, counter, false, 10, "HmacSHA1");
             string QuestionHex = QServer + QClient;
-            string momentHex = string.Empty;
-            string sessionHex = string.Empty;
-            string pinHashHex = string.Empty;
             string timestampHex = string.Empty;
+            string counterHex = string.Empty;
+            string pinHashHex = string.Empty;
+            string sessionHex = string.Empty;
 
             if ((_mType == OathHardwareType.OCRA_MAKE_SCREEN_PIN)
                 && (_mPin != null)
@@ -377,7 +377,7 @@ namespace DesktopAuthenticator
             }
 
             return oOathApi.GenerateOcra((pinHashHex.Length > 0) ? ocraSuite + "-PSHA1" : ocraSuite, _mSecretKey,
-                sessionHex, QuestionHex, pinHashHex, timestampHex, momentHex);
+                counterHex, QuestionHex, pinHashHex, sessionHex, timestampHex);
         }
 
         /// <summary>
@@ -402,13 +402,13 @@ namespace DesktopAuthenticator
             string QClient = oOathApi.Hotp(secretClient, counter, false, 10, "HmacSHA1");
             string QServer = oOathApi.Hotp(secretServer, counter, false, 10, "HmacSHA1");
             string QuestionHex = QClient + QServer;
-            string momentHex = string.Empty;
-            string sessionHex = string.Empty;
-            string pinHashHex = string.Empty;
             string timestampHex = string.Empty;
+            string counterHex = string.Empty;
+            string pinHashHex = string.Empty;
+            string sessionHex = string.Empty;
 
             string ocraValue = oOathApi.GenerateOcra(ocraSuite, _mSecretKey,
-                sessionHex, QuestionHex, pinHashHex, timestampHex, momentHex);
+                counterHex, QuestionHex, pinHashHex, sessionHex, timestampHex);
 
 
             if (serverCode != ocraValue)

@@ -73,8 +73,8 @@ namespace DesktopAuthenticator
                     friendlyName = ret.ProvisionDeviceData.TokenAlias;
 
                 //add device
-                   string app = devices.AddDevice(friendlyName);
-                if (string.IsNullOrEmpty(app))
+                   string deviceKey = devices.AddDevice(friendlyName);
+                if (string.IsNullOrEmpty(deviceKey))
                 {
 
                   
@@ -85,7 +85,7 @@ namespace DesktopAuthenticator
 
                 }
 
-                LocalStorage localstorage = new LocalStorage(app, "DesktopAuthenticator.ApplicationData.xsd");
+                LocalStorage localstorage = new LocalStorage(deviceKey, "DesktopAuthenticator.ApplicationData.xsd");
 
                 string err = string.Empty;
                 localstorage.AddNew(LocalStorage.DeviceFriendlyName, friendlyName);
