@@ -190,11 +190,11 @@ public class OathAuthenticationApi
         var digits = addChecksum ? (codeDigits + 1) : codeDigits;
         var cnt = Reverse(BitConverter.GetBytes(counter));
         var hash = hmac_algorithm(hmac, secretKey, cnt);
-        var offset = (byte)(hash[hash.Length - 1] & 0xf);
-        var binary = (((byte)(hash[offset] & 0x7f)) << 24)
-        					| (((byte)(hash[offset + 1] & 0xff)) << 16)
-        					| (((byte)(hash[offset + 2] & 0xff)) << 8)
-        					| ((byte)(hash[offset + 3] & 0xff));
+        var offset = hash[hash.Length - 1] & 0xf;
+        var binary = ((hash[offset] & 0x7f) << 24)
+        					| ((hash[offset + 1] & 0xff) << 16)
+        					| ((hash[offset + 2] & 0xff) << 8)
+        					| (hash[offset + 3] & 0xff);
         var otp = binary % DIGITS_POWER[codeDigits];
         if (addChecksum)
         {
@@ -239,11 +239,11 @@ public class OathAuthenticationApi
         }
 
         var hash = hmac.ComputeHash(cnt);
-        var offset = (byte)(hash[hash.Length - 1] & 0xf);
-        long binary = (((byte)(hash[offset] & 0x7f)) << 24)
-        					| (((byte)(hash[offset + 1] & 0xff)) << 16)
-        					| (((byte)(hash[offset + 2] & 0xff)) << 8)
-        					| ((byte)(hash[offset + 3] & 0xff));   	
+        var offset = hash[hash.Length - 1] & 0xf;
+        long binary = ((hash[offset] & 0x7f) << 24)
+        					| ((hash[offset + 1] & 0xff) << 16)
+        					| ((hash[offset + 2] & 0xff) << 8)
+        					| (hash[offset + 3] & 0xff);   	
 
         var otp = binary % DIGITS_POWER[codeDigits];
         if (addChecksum)
@@ -275,16 +275,16 @@ public class OathAuthenticationApi
         var sha1 = new SHA1Managed();
         var digits = addChecksum ? (codeDigits + 1) : codeDigits;
         var cnt = Reverse(BitConverter.GetBytes(counter));
-        var b2 = sha1.ComputeHash(System.Text.Encoding.ASCII.GetBytes(pin));
-        var b3 = new byte[cnt.Length + sha1.HashSize / 8];
-        cnt.CopyTo(b3, 0);
-        b2.CopyTo(b3, cnt.Length);            	
-        var hash = hmac.ComputeHash(b3);            
-        var offset = (byte)(hash[hash.Length - 1] & 0xf);
-        long binary = (((byte)(hash[offset] & 0x7f)) << 24)
-        					| (((byte)(hash[offset + 1] & 0xff)) << 16)
-        					| (((byte)(hash[offset + 2] & 0xff)) << 8)
-        					| ((byte)(hash[offset + 3] & 0xff));
+        var pinHash = sha1.ComputeHash(System.Text.Encoding.ASCII.GetBytes(pin));
+        var msg = new byte[cnt.Length + sha1.HashSize / 8];
+        cnt.CopyTo(msg, 0);
+        pinHash.CopyTo(msg, cnt.Length);            	
+        var hash = hmac.ComputeHash(msg);            
+        var offset = hash[hash.Length - 1] & 0xf;
+        long binary = ((hash[offset] & 0x7f) << 24)
+        					| ((hash[offset + 1] & 0xff) << 16)
+        					| ((hash[offset + 2] & 0xff) << 8)
+        					| (hash[offset + 3] & 0xff);
         var otp = binary % DIGITS_POWER[codeDigits];
         if (addChecksum)
         {
@@ -317,25 +317,25 @@ public class OathAuthenticationApi
         var cnt = Reverse(BitConverter.GetBytes(counter));
         var ch1 = System.Text.Encoding.ASCII.GetBytes(challenge1);
         var ch2 = System.Text.Encoding.ASCII.GetBytes(challenge2);
-        var b3 = new byte[cnt.Length + ch1.Length+ch2.Length];
+        var msg = new byte[cnt.Length + ch1.Length+ch2.Length];
         for (var i = 0; i < ch1.Length; i++)
               {
-                  b3[i] = ch1[i];
+                  msg[i] = ch1[i];
               }
               for (var i = 0; i < ch2.Length; i++)
               {
-                  b3[i+ch1.Length] = ch2[i];
+                  msg[i+ch1.Length] = ch2[i];
               }
         for (var i = 0; i < cnt.Length; i++)
               {
-                  b3[i+ch1.Length+ch2.Length] = cnt[i];
+                  msg[i+ch1.Length+ch2.Length] = cnt[i];
               }
-        var hash = hmac.ComputeHash(b3);            
-        var offset = (byte)(hash[hash.Length - 1] & 0xf);
-        long binary = (((byte) (hash[offset] & 0x7f)) << 24)
-        					| (((byte)(hash[offset + 1] & 0xff)) << 16)
-        					| (((byte)(hash[offset + 2] & 0xff)) << 8)
-        					| ((byte)(hash[offset + 3] & 0xff));
+        var hash = hmac.ComputeHash(msg);            
+        var offset = hash[hash.Length - 1] & 0xf;
+        long binary = ((hash[offset] & 0x7f) << 24)
+        					| ((hash[offset + 1] & 0xff) << 16)
+        					| ((hash[offset + 2] & 0xff) << 8)
+        					| (hash[offset + 3] & 0xff);
         var otp = binary % DIGITS_POWER[codeDigits];
         if (addChecksum)
         {
@@ -392,11 +392,11 @@ public class OathAuthenticationApi
         }
 
         var hash = hmac.ComputeHash(cnt);
-        var offset = (byte)(hash[hash.Length - 1] & 0xf);
-        long binary = (((byte)(hash[offset] & 0x7f)) << 24)
-        					| (((byte)(hash[offset + 1] & 0xff)) << 16)
-        					| (((byte)(hash[offset + 2] & 0xff)) << 8)
-        					| ((byte)(hash[offset + 3] & 0xff));
+        var offset = hash[hash.Length - 1] & 0xf;
+        long binary = ((hash[offset] & 0x7f) << 24)
+        					| ((hash[offset + 1] & 0xff) << 16)
+        					| ((hash[offset + 2] & 0xff) << 8)
+        					| (hash[offset + 3] & 0xff);
 
         var otp = binary % DIGITS_POWER[codeDigits];
         if (addChecksum)
@@ -432,28 +432,28 @@ public class OathAuthenticationApi
         var sha1 = new SHA1Managed();
         var digits = addChecksum ? (codeDigits + 1) : codeDigits;
         var eCnt = Reverse(BitConverter.GetBytes(eventCounter));
-	var b2 = sha1.ComputeHash(System.Text.Encoding.ASCII.GetBytes(pin));
+	var pinHash = sha1.ComputeHash(System.Text.Encoding.ASCII.GetBytes(pin));
 	var tCnt = Reverse(BitConverter.GetBytes(timeCounter));
-	var b3 = new byte[eCnt.Length+b2.Length+tCnt.Length];
+	var msg = new byte[eCnt.Length+pinHash.Length+tCnt.Length];
         for (var i = 0; i < eCnt.Length; i++)
         {
-            b3[i] = eCnt[i];
+            msg[i] = eCnt[i];
         }
-        for (var i = 0; i < b2.Length; i++)
+        for (var i = 0; i < pinHash.Length; i++)
         {
-            b3[i+eCnt.Length] = b2[i];
+            msg[i+eCnt.Length] = pinHash[i];
         }
         for (var i = 0; i < tCnt.Length; i++)
         {
-            b3[i+eCnt.Length+b2.Length] = tCnt[i];
+            msg[i+eCnt.Length+pinHash.Length] = tCnt[i];
         }
 
-        var hash = hmac.ComputeHash(b3);
-        var offset = (byte)(hash[hash.Length - 1] & 0xf);
-        long binary = (((byte)(hash[offset] & 0x7f)) << 24)
-					 | (((byte)(hash[offset + 1] & 0xff)) << 16)
-					 | (((byte)(hash[offset + 2] & 0xff)) << 8)
-					 | ((byte)(hash[offset + 3] & 0xff));
+        var hash = hmac.ComputeHash(msg);
+        var offset = hash[hash.Length - 1] & 0xf;
+        long binary = ((hash[offset] & 0x7f) << 24)
+					 | ((hash[offset + 1] & 0xff) << 16)
+					 | ((hash[offset + 2] & 0xff) << 8)
+					 | (hash[offset + 3] & 0xff);
 
         var otp = binary % DIGITS_POWER[codeDigits];
         if (addChecksum)
