@@ -11,7 +11,7 @@ namespace MelbeTor
     /// </summary>
     public class Util
     {
-        private static readonly string defaultString = "ENTROPY_PLACEHOLDER";
+        private static readonly string defaultEntropy = "ENTROPY_PLACEHOLDER";
 
         public enum SystemFieldIdentifiers
         {
@@ -366,7 +366,7 @@ namespace MelbeTor
 
                 if (string.IsNullOrEmpty(aditionalEntropy))
                 {
-                    aditionalEntropy = defaultString;
+                    aditionalEntropy = defaultEntropy;
                 }
 
                 additionalEntropyBytes = System.Text.Encoding.ASCII.GetBytes(aditionalEntropy);
@@ -386,13 +386,13 @@ namespace MelbeTor
             {
                 if (aditionalEntropy == null)
                 {
-                    aditionalEntropy = System.Text.Encoding.ASCII.GetBytes(defaultString);
+                    aditionalEntropy = System.Text.Encoding.ASCII.GetBytes(defaultEntropy);
                 }
                 else
                 {
                     if (aditionalEntropy.Length == 0)
                     {
-                        aditionalEntropy = System.Text.Encoding.ASCII.GetBytes(defaultString);
+                        aditionalEntropy = System.Text.Encoding.ASCII.GetBytes(defaultEntropy);
                     }
                 }
 
@@ -413,7 +413,7 @@ namespace MelbeTor
 
                 if (string.IsNullOrEmpty(aditionalEntropy))
                 {
-                    aditionalEntropy = defaultString;
+                    aditionalEntropy = defaultEntropy;
                 }
 
                 additionalEntropyBytes = System.Text.Encoding.ASCII.GetBytes(aditionalEntropy);
@@ -433,13 +433,13 @@ namespace MelbeTor
             {
                 if (aditionalEntropy == null)
                 {
-                    aditionalEntropy = System.Text.Encoding.ASCII.GetBytes(defaultString);
+                    aditionalEntropy = System.Text.Encoding.ASCII.GetBytes(defaultEntropy);
                 }
                 else
                 {
                     if (aditionalEntropy.Length == 0)
                     {
-                        aditionalEntropy = System.Text.Encoding.ASCII.GetBytes(defaultString);
+                        aditionalEntropy = System.Text.Encoding.ASCII.GetBytes(defaultEntropy);
                     }
                 }
 
