@@ -53,6 +53,7 @@ namespace QuariVo
       {
         _errorMsg = ex.Message;
         ErrorCode = AuthServerApiRestError;
+        ok = false;
       }
 
       errorCode = ErrorCode.ToString();

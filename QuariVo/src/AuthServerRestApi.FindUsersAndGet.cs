@@ -225,6 +225,7 @@ namespace QuariVo
             {
                 _errorMsg = ex.Message;
                 ErrorCode = AuthServerApiRestError;
+                success = false;
             }
 
             return success;

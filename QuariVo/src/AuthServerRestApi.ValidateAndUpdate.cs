@@ -275,6 +275,7 @@ namespace QuariVo
 			{
 				_errorMsg = ex.Message;
 				ErrorCode = AuthServerApiRestError;
+				return false;
 			}
 
 			return isUserValid;
