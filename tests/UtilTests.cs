@@ -1,4 +1,6 @@
 using System;
+using System.Data.SqlTypes;
+using System.Globalization;
 using System.Text;
 using MelbeTor;
 using Xunit;
@@ -17,6 +19,18 @@ public class UtilTests
         Assert.Equal("3132333435363738393031323334353637383930", Util.Unprotect(blob, null, ref error));
         Assert.Null(Util.Unprotect(blob, "other entropy", ref error));
         Assert.NotEmpty(error);
+        string innerError = string.Empty;
+        Util.Unprotect(Util.HexToByte(blob), Encoding.ASCII.GetBytes("other entropy"), ref innerError);
+        Assert.Equal(innerError, error);
+
+        Assert.Equal("Café Øre", Util.Unprotect(Util.Protect("Café Øre", null, ref error), null, ref error));
+    }
+
+    [Fact]
+    public void FormatDateTimeOfANullDateIsEmptyWithAFormatToo()
+    {
+        Assert.Equal(string.Empty, Util.FormatDateTime(CultureInfo.InvariantCulture, SqlDateTime.Null, "yyyy-MM-dd HH:mm"));
+        Assert.Equal("2026-12-12 08:30", Util.FormatDateTime(CultureInfo.InvariantCulture, new SqlDateTime(2026, 12, 12, 8, 30, 0), "yyyy-MM-dd HH:mm"));
     }
 
     [Fact]

@@ -371,7 +371,7 @@ namespace DesktopAuthenticator
                 && (_mPin != null)
                 && (_mPin.Length > 0))
             {
-                SHA1Managed sha1 = new SHA1Managed();
+                using SHA1Managed sha1 = new SHA1Managed();
 
                 pinHashHex = Util.ByteToHex(sha1.ComputeHash(Encoding.ASCII.GetBytes(_mPin)));
             }

@@ -66,7 +66,10 @@ namespace MelbeTor
 
             if (dtFormat != null)
             {
-                sDateTime = sdt.Value.ToString(dtFormat);
+                if (sdt.IsNull == false)
+                {
+                    sDateTime = sdt.Value.ToString(dtFormat);
+                }
             }
             else
             {
@@ -371,7 +374,9 @@ namespace MelbeTor
 
                 additionalEntropyBytes = System.Text.Encoding.ASCII.GetBytes(aditionalEntropy);
 
-                return ByteToHex(Protect(System.Text.Encoding.ASCII.GetBytes(data), additionalEntropyBytes, ref errorMessage));
+                byte[] protectedData = Protect(System.Text.Encoding.UTF8.GetBytes(data), additionalEntropyBytes, ref errorMessage);
+
+                return (protectedData == null) ? null : ByteToHex(protectedData);
             }
             catch (Exception ex)
             {
@@ -418,7 +423,9 @@ namespace MelbeTor
 
                 additionalEntropyBytes = System.Text.Encoding.ASCII.GetBytes(aditionalEntropy);
 
-                return ByteToChar(Unprotect(HexToByte(data), additionalEntropyBytes, ref errorMessage));
+                byte[] unprotectedData = Unprotect(HexToByte(data), additionalEntropyBytes, ref errorMessage);
+
+                return (unprotectedData == null) ? null : System.Text.Encoding.UTF8.GetString(unprotectedData);
             }
             catch (Exception ex)
             {

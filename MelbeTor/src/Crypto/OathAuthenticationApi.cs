@@ -56,17 +56,17 @@ public class OathAuthenticationApi
 	    {
 		    case OtpSha.Sha1:
 		    {
-			    var hmac = new HMACSHA1(keyBytes);
+			    using var hmac = new HMACSHA1(keyBytes);
 			    return hmac.ComputeHash(text);
 		    }
 		    case OtpSha.Sha256:
 		    {
-			    var hmac = new HMACSHA256(keyBytes);
+			    using var hmac = new HMACSHA256(keyBytes);
 			    return hmac.ComputeHash(text);
 		    }
 		    case OtpSha.Sha512:
 		    {
-			    var hmac = new HMACSHA512(keyBytes);
+			    using var hmac = new HMACSHA512(keyBytes);
 			    return hmac.ComputeHash(text);
 		    }
 		    default:
@@ -85,19 +85,19 @@ public class OathAuthenticationApi
     	{
 	    if(crypto == "HmacSHA1")
 	    {
-		    var hmac = new HMACSHA1(keyBytes);
+		    using var hmac = new HMACSHA1(keyBytes);
 		    return hmac.ComputeHash(text);
 	    }
 	    
 	    if(crypto == "HmacSHA256")
 	    {
-		    var hmac = new HMACSHA256(keyBytes);
+		    using var hmac = new HMACSHA256(keyBytes);
 		    return hmac.ComputeHash(text);
 	    }
 	    
 	    if(crypto == "HmacSHA512")
 	    {
-		    var hmac = new HMACSHA512(keyBytes);
+		    using var hmac = new HMACSHA512(keyBytes);
 		    return hmac.ComputeHash(text);
 	    }
 	    
@@ -224,7 +224,7 @@ public class OathAuthenticationApi
      */
     public string  Hotp(byte[] secretKey, Int64 eventCounter, Int64 timeCounter, Boolean addChecksum, Int32 codeDigits)
     {        
-    	var hmac = new HMACSHA1(secretKey);
+    	using var hmac = new HMACSHA1(secretKey);
         var digits = addChecksum ? (codeDigits + 1) : codeDigits;
         var eCnt = Reverse(BitConverter.GetBytes(eventCounter));
 	var tCnt = Reverse(BitConverter.GetBytes(timeCounter));
@@ -271,8 +271,8 @@ public class OathAuthenticationApi
      */
     public string Hotp(byte[] secretKey, Int64 counter, String pin, Boolean addChecksum, Int32 codeDigits)
     {
-        var hmac = new HMACSHA1(secretKey);
-        var sha1 = new SHA1Managed();
+        using var hmac = new HMACSHA1(secretKey);
+        using var sha1 = new SHA1Managed();
         var digits = addChecksum ? (codeDigits + 1) : codeDigits;
         var cnt = Reverse(BitConverter.GetBytes(counter));
         var pinHash = sha1.ComputeHash(System.Text.Encoding.ASCII.GetBytes(pin));
@@ -312,7 +312,7 @@ public class OathAuthenticationApi
      */
     public string Hotp(byte[] secretKey, Int64 counter, String challenge1, String challenge2, Boolean addChecksum, Int32 codeDigits)
     {
-        var hmac = new HMACSHA1(secretKey);
+        using var hmac = new HMACSHA1(secretKey);
         var digits = addChecksum ? (codeDigits + 1) : codeDigits;
         var cnt = Reverse(BitConverter.GetBytes(counter));
         var ch1 = System.Text.Encoding.ASCII.GetBytes(challenge1);
@@ -367,7 +367,7 @@ public class OathAuthenticationApi
      */
     public string  Hotp(byte[] secretKey, Int64 eventCounter, Int64 timeCounter, String challenge1, String challenge2, Boolean addChecksum, Int32 codeDigits)
     {        
-        var hmac = new HMACSHA1(secretKey);
+        using var hmac = new HMACSHA1(secretKey);
         var digits = addChecksum ? (codeDigits + 1) : codeDigits;
         var eCnt = Reverse(BitConverter.GetBytes(eventCounter));
         var tCnt = Reverse(BitConverter.GetBytes(timeCounter));
@@ -428,8 +428,8 @@ public class OathAuthenticationApi
      */
     public string Hotp(byte[] secretKey, Int64 eventCounter, Int64 timeCounter, String pin, Boolean addChecksum, Int32 codeDigits)
     {        
-        var hmac = new HMACSHA1(secretKey);
-        var sha1 = new SHA1Managed();
+        using var hmac = new HMACSHA1(secretKey);
+        using var sha1 = new SHA1Managed();
         var digits = addChecksum ? (codeDigits + 1) : codeDigits;
         var eCnt = Reverse(BitConverter.GetBytes(eventCounter));
 	var pinHash = sha1.ComputeHash(System.Text.Encoding.ASCII.GetBytes(pin));
