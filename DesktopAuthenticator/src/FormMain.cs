@@ -676,6 +676,11 @@ namespace DesktopAuthenticator
                 {
                     string exception = string.Empty;
                     _mSecretKey = Util.Unprotect(_mSecretKey, null, ref exception);
+                    if (_mSecretKey == null)
+                    {
+                        _mLastOtp = string.Empty;
+                        MessageBox.Show("Error reading the secret key of " + _mLastFriendlyName + ". Error=" + exception, "Error Reading Token", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                    }
                 }
             }
             _mAuthServerUrl = storage.GetByKey(LocalStorage.DeviceAuthServerUrl);
@@ -782,6 +787,10 @@ namespace DesktopAuthenticator
             {
                 string exception = string.Empty;
                 secret = Util.Unprotect(secret, null, ref exception);
+                if (secret == null)
+                {
+                    MessageBox.Show("Error reading " + key + " of " + _mLastFriendlyName + ". Error=" + exception, "Error Reading Token", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                }
             }
             return secret;
         }

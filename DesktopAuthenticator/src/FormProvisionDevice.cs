@@ -105,6 +105,7 @@ namespace DesktopAuthenticator
                    
 
                     MessageBox.Show("Error Provisioning OCRAClient" + this.textBoxFriendlyName.Text + "Error=" + err, "Error Activating", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                    devices.RemoveDevice(friendlyName);
                     return;
                 }
                 localstorage.AddNew(LocalStorage.DeviceSecretKeyOcraClient, secret);
@@ -115,6 +116,7 @@ namespace DesktopAuthenticator
                 {
                   
                     MessageBox.Show("Error Provisioning OCRAServer"+this.textBoxFriendlyName.Text + "Error=" + err, "Error Activating", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                    devices.RemoveDevice(friendlyName);
                     return;
                 }
 
@@ -125,6 +127,7 @@ namespace DesktopAuthenticator
                 {
                  
                     MessageBox.Show("Error Provisioning DeviceSeckey" +this.textBoxFriendlyName.Text + "Error=" + err, "Error Activating", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                    devices.RemoveDevice(friendlyName);
                     return;
                 }
 
